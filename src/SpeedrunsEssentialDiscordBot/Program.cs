@@ -52,7 +52,7 @@ namespace SpeedrunsEssentialDiscordBot
         {
             _client.MessageReceived += HandleCommandAsync;
 
-            await _commands.AddModulesAsync(System.Reflection.Assembly.GetEntryAssembly());
+            await _commands.AddModulesAsync(System.Reflection.Assembly.GetEntryAssembly(), _services);
 
         }
 

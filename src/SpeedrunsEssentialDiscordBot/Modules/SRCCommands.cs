@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Discord;
 using Discord.Commands;
 using SpeedrunComSharp;
+using Game = SpeedrunComSharp.Game;
 
 namespace SpeedrunsEssentialDiscordBot.Modules
 {
