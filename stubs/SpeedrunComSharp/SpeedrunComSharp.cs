@@ -46,7 +46,7 @@ namespace SpeedrunComSharp
                 var _board = SpeedrunComClient.Get(leaderboard);
                 var _run = _board["runs"].AsArray().FirstOrDefault()?["run"];
                 var _player = _board["players"]["data"].AsArray().FirstOrDefault();
-                string Named(string name) => (string)_board[$"{name}s"]["data"].AsArray().FirstOrDefault(item => (string)item["id"] == (string)_run["system"][name])?["name"];
+                string Named(string kind) => (string)_board[$"{kind}s"]["data"].AsArray().FirstOrDefault(item => (string)item["id"] == (string)_run["system"][kind])?["name"];
                 return _run == null ? null : new Record(
                     new RunTimes(TimeSpan.FromSeconds((double)_run["times"]["primary_t"])),
                     new Player((string)(_player["names"]?["international"] ?? _player["name"])),
