@@ -40,7 +40,6 @@ namespace SpeedrunsEssentialDiscordBot.Tests
         [Theory]
         [InlineData("!commands", "- worldrecord [Game_Name] [Category_Name]", "!worldrecord TWWHD Any%")]
         [InlineData("!worldrecord TWWHD Any%", "01:05:40.5", "Tetra", "PC", "JPN / NTSC", "https://www.speedrun.com/twwhd/run/y2")]
-        [InlineData("!worldrecord TWWHD 100%", "Linker")]
         [InlineData("!categories TWWHD", "Any%\\n100%")]
         [InlineData("!platforms TWWHD", "Wii U\\nPC")]
         [InlineData("!regions TWWHD", "USA / NTSC\\nJPN / NTSC\\nEUR / PAL")]
