@@ -10,7 +10,7 @@ namespace SpeedrunsEssentialDiscordBot.Tests
         public BotFixture()
         {
             string _folder = AppContext.BaseDirectory;
-            File.WriteAllLines(_folder + "BotToken.txt", new[] { "Test bot", "MTAw.YWJj.abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUV" });
+            File.WriteAllLines(_folder + "BotToken.txt", new[] { "", "MTAw.YWJj.abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUV" });
             Environment.SetEnvironmentVariable("DISCORD_API_URL", "http://127.0.0.1:5080/api/v10/");
             Environment.SetEnvironmentVariable("SPEEDRUNCOM_API_URL", "http://127.0.0.1:5080/api/v1/");
             _processes = new[] { "stubs/Server --urls http://127.0.0.1:5080", "src/SpeedrunsEssentialDiscordBot" }
@@ -44,6 +44,12 @@ namespace SpeedrunsEssentialDiscordBot.Tests
         [InlineData("!platforms TWWHD", "Wii U\\nPC")]
         [InlineData("!regions TWWHD", "USA / NTSC\\nJPN / NTSC\\nEUR / PAL")]
         [InlineData("<@100> categories TWWHD", "Any%\\n100%")]
+        [InlineData("!worldrecord Doom Any%", "No world record")]
+        [InlineData("!worldrecord TWWHD any%", "No world record")]
+        [InlineData("!worldrecord Celeste Any%", "No world record")]
+        [InlineData("!worldrecord TWWHD 100%", "None")]
+        [InlineData("!regions Celeste", "None")]
+        [InlineData("!regions Doom", "No game")]
         public async Task AnswersWithEmbed(string message, params string[] expected)
         {
             string _reply = await Say(message);

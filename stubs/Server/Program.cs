@@ -1,5 +1,5 @@
-// A stand-in for the bot's two hosts: a plain Discord (what logs the bot in, and POST /say, which sends it a user's
-// message and returns its reply) and a small working speedrun.com REST API v1 over the data below.
+// A stand-in for Discord (a login, and POST /say, which sends the bot a user's message and returns its reply)
+// and a small working speedrun.com REST API v1 over the data below.
 using System.Net.WebSockets;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -8,10 +8,10 @@ var data = JsonNode.Parse("""
 {"games":[{"id":"tww","abbreviation":"twwhd","names":{"international":"The Legend of Zelda: The Wind Waker HD"},
   "categories":{"data":[{"id":"any","name":"Any%"},{"id":"all","name":"100%"}]},
   "platforms":{"data":[{"id":"wiiu","name":"Wii U"},{"id":"pc","name":"PC"}]},
-  "regions":{"data":[{"id":"usa","name":"USA / NTSC"},{"id":"jpn","name":"JPN / NTSC"},{"id":"eur","name":"EUR / PAL"}]}}],
-"runs":[{"category":"any","players":[{"rel":"user","id":"linker","names":{"international":"Linker"}}],"times":{"primary_t":4032},"system":{"platform":"wiiu","region":"usa"},"weblink":"https://www.speedrun.com/twwhd/run/y1"},
-  {"category":"any","players":[{"rel":"guest","name":"Tetra"}],"times":{"primary_t":3940.5},"system":{"platform":"pc","region":"jpn"},"weblink":"https://www.speedrun.com/twwhd/run/y2"},
-  {"category":"all","players":[{"rel":"user","id":"linker","names":{"international":"Linker"}}],"times":{"primary_t":17003},"system":{"platform":"wiiu","region":"eur"},"weblink":"https://www.speedrun.com/twwhd/run/y3"}]}
+  "regions":{"data":[{"id":"usa","name":"USA / NTSC"},{"id":"jpn","name":"JPN / NTSC"},{"id":"eur","name":"EUR / PAL"}]}},
+  {"id":"celeste","names":{"international":"Celeste"},"categories":{"data":[{"id":"c","name":"Any%"}]},"platforms":{"data":[]},"regions":{"data":[]}}],
+"runs":[{"category":"any","players":[{"rel":"guest","name":"Tetra"}],"times":{"primary_t":3940.5},"system":{"platform":"pc","region":"jpn"},"weblink":"https://www.speedrun.com/twwhd/run/y2"},
+  {"category":"all","players":[{"rel":"user","id":"linker","names":{"international":"Linker"}}],"times":{"primary_t":17003},"system":{"platform":"wiiu","region":null},"weblink":"https://www.speedrun.com/twwhd/run/y3"}]}
 """);
 var bot = new { id = "100", username = "Speedrun-Essentials", bot = true };
 WebSocket gateway = null;
@@ -24,7 +24,7 @@ app.UseWebSockets();
 Task Send(object payload) => gateway.SendAsync(JsonSerializer.SerializeToUtf8Bytes(payload), WebSocketMessageType.Text, true, default);
 object Data(IEnumerable<JsonNode> items) => new { data = items };
 
-app.MapGet("/api/v10/gateway/bot", (HttpRequest request) => new { url = $"ws://{request.Host}/gateway", shards = 1, session_start_limit = new { total = 1000, remaining = 1000, reset_after = 0, max_concurrency = 1 } });
+app.MapGet("/api/v10/gateway/bot", (HttpRequest request) => new { url = $"ws://{request.Host}/gateway" });
 
 app.Map("/gateway", async (HttpContext context) =>
 {
@@ -36,7 +36,7 @@ app.Map("/gateway", async (HttpContext context) =>
     {
         if ((int)JsonNode.Parse(buffer.AsSpan(0, received.Count))["op"] == 2)
         {
-            await Send(new { op = 0, t = "READY", s = 1, d = new { v = 10, user = bot, session_id = "1", guilds = new object[0], private_channels = new object[0] } });
+            await Send(new { op = 0, t = "READY", s = 1, d = new { user = bot, session_id = "1", guilds = new object[0], private_channels = new object[0] } });
         }
     }
 });
@@ -64,7 +64,7 @@ app.MapGet("/api/v1/leaderboards/{game}/category/{category}", (string game, stri
     var runs = data["runs"].AsArray().Where(run => (string)run["category"] == category).OrderBy(run => (double)run["times"]["primary_t"]).Take(top).ToList();
     var embedded = data["games"].AsArray().First(item => (string)item["id"] == game);
     object Named(string name) => Data(embedded[$"{name}s"]["data"].AsArray().Where(item => runs.Any(run => (string)run["system"][name] == (string)item["id"])));
-    return new { data = new { runs = runs.Select((run, index) => new { place = index + 1, run }), players = Data(runs.SelectMany(run => run["players"].AsArray())), platforms = Named("platform"), regions = Named("region") } };
+    return new { data = new { runs = runs.Select(run => new { run }), players = Data(runs.SelectMany(run => run["players"].AsArray())), platforms = Named("platform"), regions = Named("region") } };
 });
 
 app.Run();

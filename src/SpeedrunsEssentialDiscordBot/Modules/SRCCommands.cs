@@ -16,13 +16,19 @@ namespace SpeedrunsEssentialDiscordBot.Modules
         {
             var _wrEmbedBuilder = new EmbedBuilder();
             Game _game = new SpeedrunComClient().Games.SearchGame(game);
-            Record _gameWorldRecord = _game.Categories.First(category => category.Name == categoryName).WorldRecord;
+            Record _gameWorldRecord = _game?.Categories.FirstOrDefault(category => category.Name == categoryName)?.WorldRecord;
+
+            if (_gameWorldRecord == null)
+            {
+                await ReplyAsync("No world record found.");
+                return;
+            }
 
             _wrEmbedBuilder.WithTitle($"World Record For: " + _game.Name + " " + categoryName)
                 .AddField($"WR Time: ", _gameWorldRecord.Times.Primary )
                 .AddField($"Runner: ", _gameWorldRecord.Player.Name, false)
-                .AddField($"Platform: ", _gameWorldRecord.Platform)
-                .AddField($"Region: ", _gameWorldRecord.Region )
+                .AddField($"Platform: ", _gameWorldRecord.Platform?.Name ?? "None")
+                .AddField($"Region: ", _gameWorldRecord.Region?.Name ?? "None")
                 .AddField($"Web Link: ", _gameWorldRecord.WebLink)
                 .WithColor(Discord.Color.Red);
 
@@ -35,6 +41,12 @@ namespace SpeedrunsEssentialDiscordBot.Modules
             var _categoryListBuilder = new EmbedBuilder();
             
             Game _game = new SpeedrunComClient().Games.SearchGame(game);
+
+            if (_game == null)
+            {
+                await ReplyAsync("No game found.");
+                return;
+            }
 
             string _listOfCategories = "";
 
@@ -60,6 +72,12 @@ namespace SpeedrunsEssentialDiscordBot.Modules
 
             Game _game = new SpeedrunComClient().Games.SearchGame(game);
 
+            if (_game == null)
+            {
+                await ReplyAsync("No game found.");
+                return;
+            }
+
             string _listOfPlatform = "";
 
             foreach (Platform _platform in _game.Platforms)
@@ -71,7 +89,7 @@ namespace SpeedrunsEssentialDiscordBot.Modules
             }
 
             _categoryListBuilder.WithTitle($"{_game.Name}")
-                .AddField($"Platforms: ", _listOfPlatform, false)
+                .AddField($"Platforms: ", _listOfPlatform == "" ? "None" : _listOfPlatform, false)
                 .WithColor(Discord.Color.Red);
 
             await ReplyAsync("", false, _categoryListBuilder.Build());
@@ -83,6 +101,12 @@ namespace SpeedrunsEssentialDiscordBot.Modules
             var _regionListBuilder = new EmbedBuilder();
 
             Game _game = new SpeedrunComClient().Games.SearchGame(game);
+
+            if (_game == null)
+            {
+                await ReplyAsync("No game found.");
+                return;
+            }
 
             string _listOfRegion = "";
 
@@ -96,7 +120,7 @@ namespace SpeedrunsEssentialDiscordBot.Modules
             }
 
             _regionListBuilder.WithTitle($"{_game.Name}")
-                .AddField($"Regions: ", _listOfRegion, false)
+                .AddField($"Regions: ", _listOfRegion == "" ? "None" : _listOfRegion, false)
                 .WithColor(Discord.Color.Red);
 
             await ReplyAsync("", false, _regionListBuilder.Build());
