@@ -9,9 +9,9 @@ namespace SpeedrunsEssentialDiscordBot.Modules
     public class Commands : ModuleBase<SocketCommandContext>
     {
         [Command("commands")]
-        public async Task CategoriesAsync()
+        public async Task CommandsAsync()
         {
-            var _categoryListBuilder = new EmbedBuilder();
+            var _commandListBuilder = new EmbedBuilder();
             string[] _arrayOfCommands = new string[] { "- commands", "- worldrecord [Game_Name] [Category_Name]", "- categories [Game_Name]","- platforms [Game_Name]", "- regions [Game_Name]","", "Example Command:", "!worldrecord TWWHD Any%" };
             string _listingOfCommands = "";
 
@@ -20,12 +20,12 @@ namespace SpeedrunsEssentialDiscordBot.Modules
                 _listingOfCommands = _listingOfCommands + Environment.NewLine + $"{_commandString}";
             }
 
-            _categoryListBuilder.WithTitle($"Speedrun-Essentials Commands")
+            _commandListBuilder.WithTitle($"Speedrun-Essentials Commands")
                 .AddField($"Command Prefix: !", $"{_listingOfCommands}", false)
                 .WithColor(Discord.Color.Red)
                 .WithFooter(footer => { footer.Text = "Bot made by SampleUser#0000"; });
 
-            await ReplyAsync("", false, _categoryListBuilder.Build());
+            await ReplyAsync("", false, _commandListBuilder.Build());
 
         }
     }
