@@ -68,7 +68,7 @@ namespace SpeedrunsEssentialDiscordBot.Modules
         [Command("platforms")]
         public async Task PlatformsAsync(string game)
         {
-            var _categoryListBuilder = new EmbedBuilder();
+            var _platformListBuilder = new EmbedBuilder();
 
             Game _game = new SpeedrunComClient().Games.SearchGame(game);
 
@@ -88,11 +88,11 @@ namespace SpeedrunsEssentialDiscordBot.Modules
                 }
             }
 
-            _categoryListBuilder.WithTitle($"{_game.Name}")
+            _platformListBuilder.WithTitle($"{_game.Name}")
                 .AddField($"Platforms: ", _listOfPlatform == "" ? "None" : _listOfPlatform, false)
                 .WithColor(Discord.Color.Red);
 
-            await ReplyAsync("", false, _categoryListBuilder.Build());
+            await ReplyAsync("", false, _platformListBuilder.Build());
         }
 
         [Command("regions")]
