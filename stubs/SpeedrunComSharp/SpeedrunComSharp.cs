@@ -63,13 +63,7 @@ namespace SpeedrunComSharp
 
     public record Player(string Name);
 
-    public record Platform(string Name)
-    {
-        public override string ToString() => Name;
-    }
+    public record Platform(string Name);
 
-    public record Region(string Name)
-    {
-        public override string ToString() => Name;
-    }
+    public record Region(string Name);
 }
